@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using JsonFx.Json;
 
 /// <summary>
 /// Modal dialog built entirely in code: a background image, a close button, an optional title and
