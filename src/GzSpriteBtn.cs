@@ -26,7 +26,7 @@ public class GzSpriteBtn : MonoBehaviour {
 	private Transform mTransform;
 	private Button button;
 	private Image img;
-	private GzTextLabel childText;
+	private GzTextLabel childText { get { return GetComponentInChildren<GzTextLabel>(); } }
 	private RectTransform rect;
 
 	private GameObject pTarget;		//目标对像
@@ -55,9 +55,10 @@ public class GzSpriteBtn : MonoBehaviour {
 	
 	void Awake ()
 	{
-		// Static events hold this instance, so OnDestroy must remove both handlers or destroyed
+		// Static events hold this instance, so OnDestroy must remove the handlers or destroyed
 		// buttons would still be invoked.
 		GzTouchHandler.OnTouchBegan += OnTouchBegan;
+		GzTouchHandler.OnTouchMoved += OnTouchMoved;
 		GzTouchHandler.OnTouchEnded += OnTouchEnded;
 
 		mGameObject = gameObject;
@@ -75,6 +76,7 @@ public class GzSpriteBtn : MonoBehaviour {
 	void OnDestroy ()
 	{
 		GzTouchHandler.OnTouchBegan -= OnTouchBegan;
+		GzTouchHandler.OnTouchMoved -= OnTouchMoved;
 		GzTouchHandler.OnTouchEnded -= OnTouchEnded;
 	}
 
@@ -254,17 +256,18 @@ public class GzSpriteBtn : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// For Color and Overlap types the lock tint is applied whether the flag is true or false.
+	/// Enabled shows the normal look; disabled shows the lock tint (Color, Overlap) or the pressed
+	/// sprite (other types).
 	/// </summary>
 	public void setEnabled (bool _isEnable) {
 		isEnabled = _isEnable;
 		switch (this.btnType) {
 			case kButtonTypeColor:
 			case kButtonTypeOverlap:
-				changeColor (BUTTON_STATUS_LOCK);
+				changeColor (_isEnable ? BUTTON_STATUS_NORMAL : BUTTON_STATUS_LOCK);
 				break;
 			default:
-				img.sprite = _isEnable ? pressSprite : norSprite;
+				img.sprite = _isEnable ? norSprite : pressSprite;
 				break;
 		}
 	}

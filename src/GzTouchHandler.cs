@@ -9,9 +9,11 @@ using UnityEngine;
 public class GzTouchHandler : MonoBehaviour
 {
     public static event Action<GameObject, Vector2> OnTouchBegan;
+    public static event Action<Vector2> OnTouchMoved;
     public static event Action<GameObject, Vector2> OnTouchEnded;
 
     private GameObject touchedObject = null;
+    private Vector2 lastPos;
 
     void Update()
     {
@@ -22,9 +24,12 @@ public class GzTouchHandler : MonoBehaviour
             GzSpriteBtn btn = touchedObject ? touchedObject.GetComponent<GzSpriteBtn>() : null;
             if (btn) btn.isSpriteTouched(true);
             if (OnTouchBegan != null) OnTouchBegan(touchedObject, pos);
+        } else if (Input.GetMouseButton(0) && Vector2.Distance(pos, lastPos) > 0f) {
+            if (OnTouchMoved != null) OnTouchMoved(pos);
         } else if (Input.GetMouseButtonUp(0)) {
             if (OnTouchEnded != null) OnTouchEnded(touchedObject, pos);
             touchedObject = null;
         }
+        lastPos = pos;
     }
 }
