@@ -207,11 +207,12 @@ public class GzSpriteBtn : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Each true call creates a new "Select" child, but only the most recent one is kept in
-	/// selectNode. A false call destroys only that one.
+	/// A true call replaces any earlier "Select" child with a new one; a false call destroys it.
 	/// </summary>
 	public void setSelectImg(bool flag) {
 		if (flag) {
+			if (selectNode != null)
+				UnityEngine.Object.Destroy(selectNode);
 			selectNode = new GameObject ("Select");
 			addChild(selectNode);
 			Image selectImg = selectNode.AddComponent<Image>();

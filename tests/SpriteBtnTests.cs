@@ -121,6 +121,10 @@ public class SpriteBtnTests : SceneTest
         Assert.Equal("btn_select", overlap.GetComponentsInChildren<Image>().Last().sprite.name);
         Touch(false, Vector3.zero);
         Assert.Single(overlap.GetComponentsInChildren<Image>());
+        overlap.setSelect(true);
+        Tap(Vector3.zero);
+        overlap.setSelect(false);
+        Assert.Single(overlap.GetComponentsInChildren<Image>());
 
         GzSpriteBtn color = NewButton(GzSpriteBtn.kButtonTypeColor);
         color.setSelect(true);
