@@ -165,7 +165,9 @@ public class AdMobController : MonoBehaviour
     public void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         MonoBehaviour.print("HandleInterstitialFailedToLoad event received with message: "+args.Message);
-        // Each failed load immediately starts a new request with a new ad object.
+        // Each failed load releases the ad object and immediately starts a new request with a new
+        // one.
+        this.interstitial.Destroy();
         this.interstitial = null;
         this.interstitial = RequestInterstitial();
         
@@ -190,7 +192,9 @@ public class AdMobController : MonoBehaviour
         // The game is told the ad is gone before the next interstitial is requested.
         this.gController.onDissmissAdsView();
 
-        // An interstitial is shown only once, so a new one is loaded for the next break.
+        // An interstitial is shown only once, so it is released and a new one is loaded for the next
+        // break.
+        this.interstitial.Destroy();
         this.interstitial = null;
         this.interstitial = RequestInterstitial();
     }

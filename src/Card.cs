@@ -310,9 +310,9 @@ public class Card : MonoBehaviour
 
     public void setFlip()
     {
-        // Ignored while another animation runs; the turning itself happens in Update, 20° per
-        // frame.
-        if(this.isRunning) return;
+        // Ignored while another animation runs or a delayed move waits; the turning itself happens
+        // in Update, 20° per frame.
+        if(this.getIsRunning()) return;
 
         this.aniType = Card.ACTION_FLIP;
         this.fObject.transform.rotation = Quaternion.Euler(0f,180f,0f);
@@ -321,8 +321,8 @@ public class Card : MonoBehaviour
 
     public void setMoveAction(Vector3 pos, float duration, float delay=0f)
     {
-        // Ignored while an animation runs; the move is not queued.
-        if(this.isRunning) return;
+        // Ignored while an animation runs or a delayed move waits; the move is not queued.
+        if(this.getIsRunning()) return;
 
         this.aniType = Card.ACTION_MOVE;
         this.targetPos = pos;
@@ -478,12 +478,12 @@ public class Card : MonoBehaviour
             }
             break;
         case Card.ACTION_FLIP:
-            // With 20° steps, the only multiples of 90 reached are 0, 180 and 360. At 0 the back
-            // shows (0 % 270 is 0) and at 180 the face shows; a flip stops at the next multiple of
-            // 180 after 9 frames.
-            if(this.rotate % 90f == 0)
+            // Checked half a 20° step ahead, so the swap falls on the step that passes the card's
+            // edge: the face shows from 90° and the back from 270°. A flip stops at the next
+            // multiple of 180 after 9 frames.
+            if((this.rotate + 10f) % 90f == 0)
             {
-                if(this.rotate % 270f == 0){
+                if((this.rotate + 10f) % 270f == 0){
                     this.fObject.SetActive(false);
                     this.rObject.SetActive(true);
                 }else{

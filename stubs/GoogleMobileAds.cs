@@ -57,6 +57,9 @@ namespace GoogleMobileAds.Api
 
         protected virtual void OnLoaded() { }
 
+        // Releases the ad; it can't be shown any more.
+        public void Destroy() => loaded = false;
+
         // Opened now; the user closes it in the next frame.
         protected void Open()
         {
