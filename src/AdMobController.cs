@@ -190,7 +190,7 @@ public class AdMobController : MonoBehaviour
 
         if(this.gController == null) this.gController = mGameObject.GetComponent<GameController>();
         // The game is told the ad is gone before the next interstitial is requested.
-        this.gController.onDissmissAdsView();
+        this.gController.onDismissAdsView();
 
         // An interstitial is shown only once, so it is released and a new one is loaded for the next
         // break.

@@ -34,7 +34,7 @@ public class Card : MonoBehaviour
 
     private GameObject fObject;
     private GameObject rObject;
-    private Vector3 oringinPos;
+    private Vector3 originPos;
     private Vector3 targetPos;
     private int mOriginIdx;
     private float dist_x;
@@ -194,7 +194,7 @@ public class Card : MonoBehaviour
 
     public Vector3 getOriginPosition()
     {
-        return this.oringinPos;
+        return this.originPos;
     }
 
     public int getCardType()
@@ -379,7 +379,7 @@ public class Card : MonoBehaviour
     public void setSelect()
     {
         // Saves position and draw order so setRestorePos can put the card back.
-        this.oringinPos = this.transform.localPosition;
+        this.originPos = this.transform.localPosition;
         this.mOriginIdx = this.transform.GetSiblingIndex();
         
         this.setScale(new Vector3(1.2f, 1.2f, 1.2f));
@@ -407,11 +407,11 @@ public class Card : MonoBehaviour
     
     public void setRestorePos()
     {
-        this.setPosition(this.oringinPos);
+        this.setPosition(this.originPos);
         this.setScale(new Vector3(1f, 1f, 1f));
         this.transform.SetSiblingIndex(this.mOriginIdx);
 
-        this.oringinPos = Vector3.zero;
+        this.originPos = Vector3.zero;
         this.mOriginIdx = -1;
         this.isSelect = false;
     }
@@ -449,32 +449,32 @@ public class Card : MonoBehaviour
                 this.transform.localPosition = this.targetPos;
             }
             else{
-                bool isStart = false;
+                bool isHalfStep = false;
                 // Frames 0 and 5 move half as far, so offsets run -5, +10, -10, +10, -10, +5 and
                 // total zero after six frames; later frames swing between -10 and 0 until the
                 // duration ends and targetPos is set.
-                if(this.vibCnt == 0 || this.vibCnt == 5) isStart = true;
-                float sce = 10f;
+                if(this.vibCnt == 0 || this.vibCnt == 5) isHalfStep = true;
+                float shakeDistance = 10f;
                 int dir = this.vibCnt % 2 == 0 ? -1 : 1;
-                this.transform.localPosition = new Vector3(cPos.x + (sce*(float)dir*(isStart ? 0.5f : 1f)), cPos.y, cPos.z);
+                this.transform.localPosition = new Vector3(cPos.x + (shakeDistance*(float)dir*(isHalfStep ? 0.5f : 1f)), cPos.y, cPos.z);
                 this.vibCnt ++;
             }
             break;
         case Card.ACTION_MOVE:
             // Each frame moves by the share of the duration that frame took, e.g. 0.016 s of a 0.2
             // s move covers 8% of the distance; the last frame snaps to targetPos.
-            float ltick = this.tick;
+            float lastTick = this.tick;
             this.tick += Time.deltaTime;
             if(this.tick >= this.mDuration){
                 this.isRunning = false;
                 this.transform.localPosition = this.targetPos;
             }
             else{
-                float mxy = ((this.tick - ltick) / this.mDuration) * this.dist_x;
-                float myy = ((this.tick - ltick) / this.mDuration) * this.dist_y;
+                float moveX = ((this.tick - lastTick) / this.mDuration) * this.dist_x;
+                float moveY = ((this.tick - lastTick) / this.mDuration) * this.dist_y;
 
                 Vector3 pos = this.transform.localPosition;
-                this.transform.localPosition = new Vector3(pos.x + mxy, pos.y + myy, pos.z);
+                this.transform.localPosition = new Vector3(pos.x + moveX, pos.y + moveY, pos.z);
             }
             break;
         case Card.ACTION_FLIP:
@@ -508,21 +508,21 @@ public class Card : MonoBehaviour
     {
         float w = Screen.width;//720
         float h = Screen.height;//1280
-        float mh = 640f;
-        float mw = 1136f;
+        float designW = 640f;
+        float designH = 1136f;
         float rate = 1f;
-        float rh = (float)w/mh;
-        float rw = (float)h/mw;
-        if(rh >= rw){
-            rate = mw/(float)h;
+        float rateW = (float)w/designW;
+        float rateH = (float)h/designH;
+        if(rateW >= rateH){
+            rate = designH/(float)h;
         }
         else{
-            rate = mh/(float)w;
+            rate = designW/(float)w;
         }
         float rW = w*rate;
         float rH = h*rate;
-        float rgW = (rW - mh);
-        float rgH = (rH - mw);
+        float rgW = (rW - designW);
+        float rgH = (rH - designH);
         float pW = (pos.x*rate) - ((rW/2) - (rgW/2));
         float pH = (pos.y*rate) - ((rH/2) - (rgH/2));
         return new Vector2(pW-(rgW/2), pH-(rgH/2));

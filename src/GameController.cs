@@ -12,7 +12,7 @@ public class GameController : MonoBehaviour
         GetComponent<AdMobController>().initBanner();
     }
 
-    public void onDissmissAdsView()
+    public void onDismissAdsView()
     {
         AudioListener.pause = !GzCommon.isSound;
     }
