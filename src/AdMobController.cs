@@ -47,8 +47,7 @@ public class AdMobController : MonoBehaviour
     {
         // Reads the sizes declared on AdSize.SmartBanner, not the measured size of the loaded
         // banner.
-        Vector2 size = new Vector2(AdSize.SmartBanner.Width, AdSize.SmartBanner.Height);
-        return size;
+        return new Vector2(AdSize.SmartBanner.Width, AdSize.SmartBanner.Height);
     }
 
 

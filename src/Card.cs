@@ -49,7 +49,7 @@ public class Card : MonoBehaviour
     void Awake()
     {
         this.isRunning = false;
-        mRect = this.gameObject.AddComponent<RectTransform>() as RectTransform;
+        mRect = this.gameObject.AddComponent<RectTransform>();
         GzUtil.setRectSize(false,mRect, 88f,134f);
 
         // -1 means no grid position, slot or saved sibling index.
@@ -456,7 +456,7 @@ public class Card : MonoBehaviour
                 if(this.vibCnt == 0 || this.vibCnt == 5) isHalfStep = true;
                 float shakeDistance = 10f;
                 int dir = this.vibCnt % 2 == 0 ? -1 : 1;
-                this.transform.localPosition = new Vector3(cPos.x + (shakeDistance*(float)dir*(isHalfStep ? 0.5f : 1f)), cPos.y, cPos.z);
+                this.transform.localPosition = new Vector3(cPos.x + (shakeDistance*dir*(isHalfStep ? 0.5f : 1f)), cPos.y, cPos.z);
                 this.vibCnt ++;
             }
             break;
@@ -511,13 +511,13 @@ public class Card : MonoBehaviour
         float designW = 640f;
         float designH = 1136f;
         float rate = 1f;
-        float rateW = (float)w/designW;
-        float rateH = (float)h/designH;
+        float rateW = w/designW;
+        float rateH = h/designH;
         if(rateW >= rateH){
-            rate = designH/(float)h;
+            rate = designH/h;
         }
         else{
-            rate = designW/(float)w;
+            rate = designW/w;
         }
         float rW = w*rate;
         float rH = h*rate;

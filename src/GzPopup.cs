@@ -418,7 +418,7 @@ public class GzPopup : MonoBehaviour
 			if (!img.transform.name.Equals("BTN"))
 				continue;
 
-			bool isSelect = (node.transform.GetSiblingIndex() == img.transform.GetSiblingIndex()) ? true : false;
+			bool isSelect = node.transform.GetSiblingIndex() == img.transform.GetSiblingIndex();
 			img.sprite = Resources.Load<Sprite> (GzUtil.addImageSuffix(string.Format ("common/{0}", isSelect ? "bt_on" : "bt_off")));
 			img.SetNativeSize ();
 		}
