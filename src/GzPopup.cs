@@ -108,7 +108,7 @@ public class GzPopup : MonoBehaviour
 			btnNode.transform.localScale = new Vector3 (1f, 1f, 1f);
 			GzSpriteBtn btn = btnNode.AddComponent<GzSpriteBtn> ();
 			btn.init (btnNode.transform, subtitle, "common/btn_empty", string.Empty, i,
-			          1, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
+			          GzSpriteBtn.kButtonTypeColor, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
 			// Three or more buttons stack downward from the bottom edge, each one content-height
 			// lower. Two buttons sit side by side at a quarter width either side of centre. One
 			// button is centred.
@@ -157,7 +157,7 @@ public class GzPopup : MonoBehaviour
 		GzSpriteBtn closeBtn = closeNode.AddComponent<GzSpriteBtn> ();
 		// Tag -99 marks the close button. selectImgBtn(int) skips this tag so the close button
 		// keeps its own sprite.
-		closeBtn.init (closeNode.transform, "CloseBtn", "common/bt_close", string.Empty, -99, 1, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
+		closeBtn.init (closeNode.transform, "CloseBtn", "common/bt_close", string.Empty, -99, GzSpriteBtn.kButtonTypeColor, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
 		// Pins the close button near the top-right corner, 45 and 33 units in from the background
 		// edges.
 		closeBtn.setPosition (new Vector3 (bgsize.x / 2 - 45f, bgsize.y / 2 - 33f, 0f));
@@ -208,7 +208,7 @@ public class GzPopup : MonoBehaviour
 			btnNode.transform.localScale = new Vector3 (1f, 1f, 1f);
 			GzSpriteBtn btn = btnNode.AddComponent<GzSpriteBtn> ();
 			btn.init (btnNode.transform, "BTN", i + 1 == GzData.GzCommon.CARD_BACK_STYLE ? "common/bt_on" : "common/bt_off", string.Empty, 200 + i,
-				1, new GzFunc.GzCallbackFuncN (callbackOnTheme), false);
+				GzSpriteBtn.kButtonTypeColor, new GzFunc.GzCallbackFuncN (callbackOnTheme), false);
 			// Slot i sits at (i-2)/5 of the usable width from centre. For example, with width 830
 			// and i=0 the x offset is -2*800/5 = -320, which spreads the slots symmetrically
 			// around 0.
@@ -320,7 +320,7 @@ public class GzPopup : MonoBehaviour
 				// Tag 300 + i*2 + j gives each choice a unique id, e.g. Sound/Off gives 300+4+1 =
 				// 305. Receivers map tags back to a setting by this formula.
 				btn.init (btnNode.transform, "BTN", imgName, string.Empty, 300 + j + i*2,
-				          1, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
+				          GzSpriteBtn.kButtonTypeColor, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
 				// The second choice sits 40 units under the first inside its panel.
 				btn.setPosition(new Vector3(-75f, -40 * j, 0));
 				
@@ -354,7 +354,7 @@ public class GzPopup : MonoBehaviour
 			btnNode.transform.localScale = new Vector3 (1f, 1f, 1f);
 			GzSpriteBtn btn = btnNode.AddComponent<GzSpriteBtn> ();
 			btn.init (btnNode.transform, subtitle, "common/btn_empty", string.Empty, i,
-			          1, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
+			          GzSpriteBtn.kButtonTypeColor, new GzFunc.GzCallbackFuncN (callbackOnClick), false);
 			if (buttonsNum > 2) {
 				btn.setPosition (new Vector3 (0f, -size.y / 2 + 30f + btn.getContentSize ().y / 2 - btn.getContentSize ().y * i, 0f));
 			} else if (buttonsNum > 1) {
